@@ -1,0 +1,17 @@
+using System.Text.RegularExpressions;
+
+namespace GaltaFen
+{
+    public class RegexHelper
+    {
+
+        /// <summary>
+        /// True if the pattern matches anywhere in str. Add ^ and $ to test the whole string.
+        /// </summary>
+        public static bool Check(string str, string reg)
+        {
+            var match = Regex.Match(str, reg);
+            return match.Success;
+        }
+    }
+}

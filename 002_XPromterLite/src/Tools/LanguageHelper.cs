@@ -80,6 +80,7 @@ namespace XPromterLite.Tools
         public static string FindText { get { return GetLanguageText("Find"); } }
         public static string ReplaceText { get { return GetLanguageText("Replace"); } }
         public static string FindNextText { get { return GetLanguageText("FindNext"); } }
+        public static string NotFoundText { get { return GetLanguageText("Not found"); } }
 
         public static string SettingWindowText { get { return GetLanguageText("SettingWindow"); } }
         public static string PreviewText { get { return GetLanguageText("Preview"); } }

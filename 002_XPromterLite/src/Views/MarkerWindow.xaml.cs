@@ -58,9 +58,26 @@ namespace XPromterLite.Views
             ClickEvent?.Invoke(this, (MarkerInfo)dgKeyMap.SelectedItem);
         }
 
+        /// <summary>
+        /// Edits the selected marker's comment and shortcut; it keeps its own id, and its shortcut
+        /// is checked against the other markers only.
+        /// </summary>
         private void MenuItem_Edit_Click(object sender, RoutedEventArgs e)
         {
-
+            MarkerInfo marker = dgKeyMap.SelectedItem as MarkerInfo;
+            if (marker == null)
+                return;
+            List<MarkerInfo> lstMarkerInfo = (List<MarkerInfo>)dgKeyMap.ItemsSource;
+            MarkerEditWindow editWindow = new MarkerEditWindow();
+            editWindow.Owner = this;
+            editWindow.LstMarkerInfo = lstMarkerInfo.FindAll(it => it != marker);
+            editWindow.tbComment.Text = marker.Comment;
+            editWindow.tbShortcut.Text = marker.Shortcut;
+            if (editWindow.ShowDialog() != true)
+                return;
+            marker.Comment = editWindow.Comment;
+            marker.Shortcut = editWindow.Shortcut;
+            RefreshUI(lstMarkerInfo);
         }
 
         public void RefreshUI(List<MarkerInfo> valLstMarkerInfo)

@@ -75,9 +75,10 @@ namespace XPromterLite.Views
                 if (!bNeedRefresh) { return; }
                 bNeedRefresh = false;
                 // BeginInvoke means the getter can still return the old height until this runs.
+                // The text box is as high as the prompter, so each capture holds a whole strip.
                 rtbMain.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    promterHeight = value;
+                    rtbMain.Height = promterHeight = value;
                     RefreshRender();
                 }));
             }

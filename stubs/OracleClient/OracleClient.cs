@@ -16,8 +16,6 @@ namespace System.Data.OracleClient
             Inner = new SqliteConnection(connectionString);
         }
 
-        public ConnectionState State { get { return Inner.State; } }
-
         public void Open() { Inner.Open(); }
 
         public void Close() { Inner.Close(); }
@@ -56,7 +54,7 @@ namespace System.Data.OracleClient
         }
     }
 
-    public sealed class OracleCommand : IDisposable
+    public sealed class OracleCommand
     {
         internal readonly SqliteCommand Inner;
 
@@ -79,8 +77,6 @@ namespace System.Data.OracleClient
         {
             return new OracleDataReader(Inner.ExecuteReader(behavior));
         }
-
-        public void Dispose() { Inner.Dispose(); }
     }
 
     public sealed class OracleDataReader : IDisposable
@@ -95,8 +91,6 @@ namespace System.Data.OracleClient
         public object this[string name] { get { return inner[name]; } }
 
         public bool Read() { return inner.Read(); }
-
-        public void Close() { inner.Close(); }
 
         public void Dispose() { inner.Dispose(); }
     }

@@ -132,7 +132,8 @@ namespace XPromterLite
             string path = FileHelper.SelectFile(LanguageHelper.OpenText, ScriptFilter);
             if (path == null)
                 return;
-            RTBContentHelper.OpenContent(rtbMain, path);
+            if (!RTBContentHelper.OpenContent(rtbMain, path))
+                return;
             ApplyDocumentSetting();
             ResetScript();
         }

@@ -110,7 +110,6 @@ namespace XPromterLite
             string signString = EncryptHelper.GenerateMD5(appid + timestamp + nonce + appsecret).ToUpper();
             webHeaders.Add("ts", timestamp);
             webHeaders.Add("appid", appid);
-            webHeaders.Add("appsecret", appsecret);
             webHeaders.Add("nonce", nonce);
             webHeaders.Add("sign", signString);
             // 构建访问条件

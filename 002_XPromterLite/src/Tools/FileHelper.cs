@@ -164,12 +164,14 @@ namespace XPromterLite.Tools
         {
             try
             {
-                StreamWriter sw = new StreamWriter(valFilePath, true);
-                sw.WriteLine(valContent);
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(valFilePath, true))
+                {
+                    sw.WriteLine(valContent);
+                }
             }
             catch (Exception e)
             {
+                MessageBox.Show(e.Message);
             }
         }
 
@@ -182,6 +184,10 @@ namespace XPromterLite.Tools
         public static void AppendFileStringDlg(string valContent, string valDefName = "", string valType = "文本文件（*.txt）|*.txt")
         {
             string valFilePath = GetSaveFile(valDefName, valType);
+            if (string.IsNullOrEmpty(valFilePath))
+            {
+                return;
+            }
             AppendFileString(valFilePath, valContent);
         }
 
@@ -194,12 +200,14 @@ namespace XPromterLite.Tools
         {
             try
             {
-                StreamWriter sw = new StreamWriter(valFilePath, false);
-                sw.WriteLine(valContent);
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(valFilePath, false))
+                {
+                    sw.WriteLine(valContent);
+                }
             }
             catch (Exception e)
             {
+                MessageBox.Show(e.Message);
             }
         }
 
@@ -212,6 +220,10 @@ namespace XPromterLite.Tools
         public static void WriteFileStringDlg(string valContent, string valDefName = "", string valType = "文本文件（*.txt）|*.txt")
         {
             string valPath = GetSaveFile(valDefName, valType);
+            if (string.IsNullOrEmpty(valPath))
+            {
+                return;
+            }
             WriteFileString(valPath, valContent);
         }
 
@@ -225,12 +237,14 @@ namespace XPromterLite.Tools
         {
             try
             {
-                BinaryWriter bw = new BinaryWriter(new FileStream(valFilePath, valAppend ? FileMode.Append : FileMode.Create));
-                bw.Write(valContent);
-                bw.Close();
+                using (BinaryWriter bw = new BinaryWriter(new FileStream(valFilePath, valAppend ? FileMode.Append : FileMode.Create)))
+                {
+                    bw.Write(valContent);
+                }
             }
             catch (Exception e)
             {
+                MessageBox.Show(e.Message);
             }
         }
 
@@ -243,6 +257,10 @@ namespace XPromterLite.Tools
         public static void WriteFileByteDlg(byte[] valContent, string valDefName = "", string valType = "文本文件（*.txt）|*.txt")
         {
             string valPath = GetSaveFile(valDefName, valType);
+            if (string.IsNullOrEmpty(valPath))
+            {
+                return;
+            }
             WriteFileByte(valPath, valContent, false);
         }
         #endregion
@@ -281,6 +299,10 @@ namespace XPromterLite.Tools
             try
             {
                 string valPath = SelectFile("请选择文件", "所有文件(*.*)|*.*");
+                if (string.IsNullOrEmpty(valPath))
+                {
+                    return "";
+                }
                 if (File.Exists(valPath))
                 {
                     string s = File.ReadAllText(valPath);
@@ -307,7 +329,7 @@ namespace XPromterLite.Tools
             {
                 if (File.Exists(valFilePath))
                 {
-                    FileStream fileByte = new FileStream(valFilePath, FileMode.Open);
+                    FileStream fileByte = new FileStream(valFilePath, FileMode.Open, FileAccess.Read);
                     BinaryReader oBReader = new BinaryReader(fileByte);
                     Byte[] array = oBReader.ReadBytes((int)fileByte.Length);
                     oBReader.Close();
@@ -337,7 +359,7 @@ namespace XPromterLite.Tools
             {
                 if (File.Exists(valFilePath))
                 {
-                    FileStream fileByte = new FileStream(valFilePath, FileMode.Open);
+                    FileStream fileByte = new FileStream(valFilePath, FileMode.Open, FileAccess.Read);
                     fileByte.Seek(valStartPos, SeekOrigin.Begin);
                     BinaryReader oBReader = new BinaryReader(fileByte);
                     Byte[] array = oBReader.ReadBytes((int)valLen);
@@ -385,11 +407,10 @@ namespace XPromterLite.Tools
         /// <returns></returns>
         public static Encoding GetType(string FILE_NAME)
         {
-            FileStream fs = new FileStream(FILE_NAME, FileMode.Open, FileAccess.Read);
-
-            Encoding r = GetType(fs);
-            fs.Close();
-            return r;
+            using (FileStream fs = new FileStream(FILE_NAME, FileMode.Open, FileAccess.Read))
+            {
+                return GetType(fs);
+            }
         }
 
         /// <summary>
@@ -413,11 +434,11 @@ namespace XPromterLite.Tools
             {
                 reVal = Encoding.UTF8;
             }
-            else if (ss.Length >= 3 && ss[0] == 0xFE && ss[1] == 0xFF && ss[2] == 0x00)
+            else if (ss.Length >= 2 && ss[0] == 0xFE && ss[1] == 0xFF)
             {
                 reVal = Encoding.BigEndianUnicode;
             }
-            else if (ss.Length >= 3 && ss[0] == 0xFF && ss[1] == 0xFE && ss[2] == 0x41)
+            else if (ss.Length >= 2 && ss[0] == 0xFF && ss[1] == 0xFE)
             {
                 reVal = Encoding.Unicode;
             }
@@ -468,7 +489,7 @@ namespace XPromterLite.Tools
             }
             if (charByteCounter > 1)
             {
-                throw new Exception("非预期的byte格式");
+                return false;
             }
             return true;
         }

@@ -83,7 +83,7 @@ namespace XPromterLite.Tools
                     continue;
                 }
                 XmlElement chdElm = node as XmlElement;
-                if (chdElm.Attributes != null && chdElm.Attributes[valAttr].Value == valAttrValue)
+                if (chdElm.Attributes != null && chdElm.Attributes[valAttr]?.Value == valAttrValue)
                 {
                     return chdElm;
                 }
@@ -259,7 +259,9 @@ namespace XPromterLite.Tools
                     continue;
                 }
                 XmlElement keyElm = keyNode as XmlElement;
-                di.Add(keyElm.GetAttribute(KeyAttr), keyElm.GetAttribute(ValueAttr));
+                // The first element of a key is the one AddValue and DeleteValue change.
+                if (!di.ContainsKey(keyElm.GetAttribute(KeyAttr)))
+                    di.Add(keyElm.GetAttribute(KeyAttr), keyElm.GetAttribute(ValueAttr));
             }
             return di;
         }

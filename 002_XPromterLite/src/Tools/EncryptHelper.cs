@@ -305,10 +305,12 @@ namespace XPromterLite.Tools
         {
             try
             {
-                RSACryptoServiceProvider rsaProvider = new RSACryptoServiceProvider();
-                valPrivateKey = rsaProvider.ToXmlString(true);
-                valPublicKey = rsaProvider.ToXmlString(false);
-                return true;
+                using (RSACryptoServiceProvider rsaProvider = new RSACryptoServiceProvider())
+                {
+                    valPrivateKey = rsaProvider.ToXmlString(true);
+                    valPublicKey = rsaProvider.ToXmlString(false);
+                    return true;
+                }
             }
             catch (Exception eError)
             {

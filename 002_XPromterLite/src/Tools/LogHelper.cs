@@ -20,9 +20,10 @@ namespace XPromterLite.Tools
             {
                 filePath = rootPath + "\\log\\" + DateTime.Now.ToString("yyyy-MM-dd") + ".log";
                 content = DateTime.Now.ToString("HH:mm:ss.FFF") + "  " + content;
-                StreamWriter sw = new StreamWriter(filePath, true);
-                sw.WriteLine(content);
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(filePath, true))
+                {
+                    sw.WriteLine(content);
+                }
             }
             catch (Exception)
             {
@@ -31,9 +32,10 @@ namespace XPromterLite.Tools
                 if (!Directory.Exists(path))
                 {
                     Directory.CreateDirectory(path);
-                    StreamWriter sw = new StreamWriter(filePath, true);
-                    sw.WriteLine(content);
-                    sw.Close();
+                    using (StreamWriter sw = new StreamWriter(filePath, true))
+                    {
+                        sw.WriteLine(content);
+                    }
                 }
             }
 

@@ -22,9 +22,10 @@ namespace GaltaFen
             {
                 filePath = rootPath + "\\log\\" + DateTime.Now.ToString("yyyy-MM-dd") + ".log";
                 content = DateTime.Now.ToString("HH:mm:ss.fff") + "  " + content;
-                var fs = new StreamWriter(filePath, true);
-                fs.WriteLine(content);
-                fs.Close();
+                using (var fs = new StreamWriter(filePath, true))
+                {
+                    fs.WriteLine(content);
+                }
             }
             catch (Exception)
             {
@@ -34,9 +35,10 @@ namespace GaltaFen
                 if (!Directory.Exists(dirPath))
                 {
                     Directory.CreateDirectory(dirPath);
-                    var fs = new StreamWriter(filePath, true);
-                    fs.WriteLine(content);
-                    fs.Close();
+                    using (var fs = new StreamWriter(filePath, true))
+                    {
+                        fs.WriteLine(content);
+                    }
                 }
             }
         }

@@ -140,9 +140,19 @@ namespace GaltaFen
             // The caller owns the reader. The connection stays open until the reader is closed or
             // disposed.
             cmd.Connection.Open();
-            //传CloseConnection 关闭reader的时候连接会同时自动关闭
-            var ret = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-            return ret;
+            try
+            {
+                //传CloseConnection 关闭reader的时候连接会同时自动关闭
+                var ret = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+                return ret;
+            }
+            catch
+            {
+                // No reader owns the connection yet, so it is closed here.
+                cmd.Connection.Close();
+                cmd.Connection.Dispose();
+                throw;
+            }
         }
 
         /// <summary>
@@ -156,9 +166,19 @@ namespace GaltaFen
             var cmd = new OracleCommand(sql, Connection);
             cmd.Parameters.AddRange(values);
             cmd.Connection.Open();
-            //传CloseConnection 关闭reader的时候连接会同时自动关闭
-            var ret = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-            return ret;
+            try
+            {
+                //传CloseConnection 关闭reader的时候连接会同时自动关闭
+                var ret = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+                return ret;
+            }
+            catch
+            {
+                // No reader owns the connection yet, so it is closed here.
+                cmd.Connection.Close();
+                cmd.Connection.Dispose();
+                throw;
+            }
         }
 
         /// <summary>

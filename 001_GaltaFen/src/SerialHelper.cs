@@ -149,9 +149,10 @@ namespace GaltaFen
                 // delegate with more than one subscriber throws, so only one can be attached.
                 DataReceived?.BeginInvoke(sender, e, bits, null, null);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                throw ex;
+                // The port closed or failed while reading. Nothing catches an exception on the
+                // port's event thread, so it would end the process; the read is dropped instead.
             }
         }
 

@@ -21,7 +21,7 @@ namespace GaltaFen
         }
 
         // Generate a random number for a random seed
-        private static int GetRandomSeedbyGuid()
+        private static int GetRandomSeedByGuid()
         {
             var id = Guid.NewGuid();
             // The GUID's hash serves as the seed.
@@ -103,7 +103,7 @@ namespace GaltaFen
         {
             var length = array.Length;
 
-            var rd = new Random(GetRandomSeedbyGuid());
+            var rd = new Random(GetRandomSeedByGuid());
 
             for (var i = 0; i < length; i++)
             {
@@ -117,7 +117,7 @@ namespace GaltaFen
         /// <returns>随机数</returns>
         public static int GenRandomByGuid(int minValue = 0, int maxValue = 1000)
         {
-            var rd = new Random(GetRandomSeedbyGuid());
+            var rd = new Random(GetRandomSeedByGuid());
             return rd.Next(minValue, maxValue);
         }
     }

@@ -106,16 +106,16 @@ namespace XPromterLite.Tools
                     return false;
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.Load(FilePath);
-                XmlNode nnn = xmlDoc.SelectSingleNode("configuration");
-                if (nnn == null)
+                XmlNode rootNode = xmlDoc.SelectSingleNode(RootNodeName);
+                if (rootNode == null)
                     return false;
 
-                if (getXmlNodeByName(nnn, valSectionName) != null)
+                if (getXmlNodeByName(rootNode, valSectionName) != null)
                 {
                     return true;
                 }
                 XmlElement xmlelSec = xmlDoc.CreateElement(valSectionName);
-                nnn.AppendChild(xmlelSec);
+                rootNode.AppendChild(xmlelSec);
                 xmlDoc.Save(FilePath);
                 return true;
             }
@@ -137,31 +137,31 @@ namespace XPromterLite.Tools
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(FilePath);
 
-            XmlNode nnn = xmlDoc.SelectSingleNode("configuration");
-            if (nnn == null)
+            XmlNode rootNode = xmlDoc.SelectSingleNode(RootNodeName);
+            if (rootNode == null)
             {
                 return false;
             }
-            XmlNode pnode = getXmlNodeByName(nnn, valSection);
+            XmlNode pnode = getXmlNodeByName(rootNode, valSection);
             if (pnode == null)
             {
                 pnode = xmlDoc.CreateElement(valSection);
-                nnn.AppendChild(pnode);
+                rootNode.AppendChild(pnode);
             }
 
             foreach (KeyValuePair<string, string> item in valKeyValue)
             {
-                XmlNode xnn = getXmlNodeByAttr(pnode, KeyAttr, item.Key);
-                if (xnn == null)
+                XmlElement keyElm = getXmlNodeByAttr(pnode, KeyAttr, item.Key) as XmlElement;
+                if (keyElm == null)
                 {
-                    xnn = xmlDoc.CreateElement(KeyNodeName);
-                    (xnn as XmlElement).SetAttribute(KeyAttr, item.Key);
-                    (xnn as XmlElement).SetAttribute(ValueAttr, item.Value);
-                    pnode.AppendChild(xnn);
+                    keyElm = xmlDoc.CreateElement(KeyNodeName);
+                    keyElm.SetAttribute(KeyAttr, item.Key);
+                    keyElm.SetAttribute(ValueAttr, item.Value);
+                    pnode.AppendChild(keyElm);
                 }
                 else
                 {
-                    (xnn as XmlElement).SetAttribute(ValueAttr, item.Value);
+                    keyElm.SetAttribute(ValueAttr, item.Value);
                 }
             }
             xmlDoc.Save(FilePath);
@@ -211,12 +211,12 @@ namespace XPromterLite.Tools
 
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(FilePath);
-            XmlNode nnn = xmlDoc.SelectSingleNode("configuration");
-            if (nnn == null)
+            XmlNode rootNode = xmlDoc.SelectSingleNode(RootNodeName);
+            if (rootNode == null)
             {
                 return ret;
             }
-            foreach (XmlNode node1 in nnn.ChildNodes)//Config/AppSettings
+            foreach (XmlNode node1 in rootNode.ChildNodes)//Config/AppSettings
             {
                 if (!(node1 is XmlElement))
                 {
@@ -242,12 +242,12 @@ namespace XPromterLite.Tools
 
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(FilePath);
-            XmlNode nnn = xmlDoc.SelectSingleNode("configuration");
-            if (nnn == null)
+            XmlNode rootNode = xmlDoc.SelectSingleNode(RootNodeName);
+            if (rootNode == null)
             {
                 return di;
             }
-            XmlNode appElem = getXmlNodeByName(nnn, valSectionName);
+            XmlNode appElem = getXmlNodeByName(rootNode, valSectionName);
             if (appElem == null)
             {
                 return di;
@@ -302,15 +302,15 @@ namespace XPromterLite.Tools
             {
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.Load(FilePath);
-                XmlNode nnn = xmlDoc.SelectSingleNode("configuration");
-                if (nnn == null)
+                XmlNode rootNode = xmlDoc.SelectSingleNode(RootNodeName);
+                if (rootNode == null)
                 {
                     return false;
                 }
 
-                XmlNode appElem = getXmlNodeByName(nnn, valSectionName);
+                XmlNode appElem = getXmlNodeByName(rootNode, valSectionName);
                 if (appElem != null)
-                    nnn.RemoveChild(appElem);
+                    rootNode.RemoveChild(appElem);
                 xmlDoc.Save(FilePath);
                 return true;
             }
@@ -338,13 +338,13 @@ namespace XPromterLite.Tools
             {
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.Load(FilePath);
-                XmlNode nnn = xmlDoc.SelectSingleNode("configuration");
-                if (nnn == null)
+                XmlNode rootNode = xmlDoc.SelectSingleNode(RootNodeName);
+                if (rootNode == null)
                 {
                     return false;
                 }
 
-                XmlNode nsection = getXmlNodeByName(nnn, valSectionName);
+                XmlNode nsection = getXmlNodeByName(rootNode, valSectionName);
                 if (nsection == null)
                 {
                     return true;

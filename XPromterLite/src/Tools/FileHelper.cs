@@ -106,13 +106,13 @@ namespace XPromterLite.Tools
             try
             {
                 DirectoryInfo dir = new DirectoryInfo(valRootPath);
-                FileInfo[] fil = dir.GetFiles();
-                foreach (FileInfo fi in fil)
+                FileInfo[] files = dir.GetFiles();
+                foreach (FileInfo fi in files)
                     valLstFilePath.Add(fi.FullName);
                 if (!valRecursive)
                     return true;
-                DirectoryInfo[] dii = dir.GetDirectories();
-                foreach (DirectoryInfo d in dii)
+                DirectoryInfo[] dirs = dir.GetDirectories();
+                foreach (DirectoryInfo d in dirs)
                 {
                     if (!GetFolderFile(d.FullName, valLstFilePath, valRecursive))
                         return false;
@@ -135,12 +135,12 @@ namespace XPromterLite.Tools
             try
             {
                 DirectoryInfo dir = new DirectoryInfo(valRootPath);
-                DirectoryInfo[] dii = dir.GetDirectories();
-                foreach (DirectoryInfo d in dii)
+                DirectoryInfo[] dirs = dir.GetDirectories();
+                foreach (DirectoryInfo d in dirs)
                     valLstFolder.Add(d.FullName);
                 if (!valRecursive)
                     return true;
-                foreach (DirectoryInfo d in dii)
+                foreach (DirectoryInfo d in dirs)
                 {
                     if (!GetPathFolder(d.FullName, valLstFolder, valRecursive))
                         return false;

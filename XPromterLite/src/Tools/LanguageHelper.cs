@@ -85,7 +85,7 @@ namespace XPromterLite.Tools
         public static string SettingWindowText { get { return GetLanguageText("SettingWindow"); } }
         public static string PreviewText { get { return GetLanguageText("Preview"); } }
         public static string ControllerText { get { return GetLanguageText("Controller"); } }
-        public static string ChatpterText { get { return GetLanguageText("Chatpter"); } }
+        public static string ChapterText { get { return GetLanguageText("Chatpter"); } }
         public static string AboutText { get { return GetLanguageText("About");} }
 
         public static string LineHeightText { get { return GetLanguageText("LineHeight"); } }

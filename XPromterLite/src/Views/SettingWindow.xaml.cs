@@ -25,7 +25,7 @@ namespace XPromterLite.Views
         {
             tabPreview.Header = LanguageHelper.PreviewText;
             tabController.Header = LanguageHelper.ControllerText;
-            tabChatpter.Header = LanguageHelper.ChatpterText;
+            tabChapter.Header = LanguageHelper.ChapterText;
             tabAbout.Header = LanguageHelper.AboutText;
             lbLineHeight.Text = LanguageHelper.LineHeightText;
             lbSpaceLine.Text = LanguageHelper.SpaceLineText;
@@ -42,60 +42,60 @@ namespace XPromterLite.Views
         {
             RadioButton radioButton = sender as RadioButton;
 
-            string ve = radioButton.Tag.ToString();
-            if (ve == "TopLeft")
+            string tag = radioButton.Tag.ToString();
+            if (tag == "TopLeft")
             {
-                ConfigHelper.AddValue("PreviewPos", ve);
+                ConfigHelper.AddValue("PreviewPos", tag);
             }
-            else if (ve == "TopRight")
+            else if (tag == "TopRight")
             {
-                ConfigHelper.AddValue("PreviewPos", ve);
+                ConfigHelper.AddValue("PreviewPos", tag);
             }
-            else if (ve == "BottomLeft")
+            else if (tag == "BottomLeft")
             {
-                ConfigHelper.AddValue("PreviewPos", ve);
+                ConfigHelper.AddValue("PreviewPos", tag);
             }
-            else if (ve == "BottomRight")
+            else if (tag == "BottomRight")
             {
-                ConfigHelper.AddValue("PreviewPos", ve);
+                ConfigHelper.AddValue("PreviewPos", tag);
             }
 
             // Controller is set only here, so it stays null unless the user clicks one of these
             // radio buttons.
-            if (ve == "Mouse")
+            if (tag == "Mouse")
             {
-                ConfigHelper.AddValue("Controller", ve);
-                Controller = ve;
+                ConfigHelper.AddValue("Controller", tag);
+                Controller = tag;
             }
-            else if (ve == "Keyboard")
+            else if (tag == "Keyboard")
             {
-                ConfigHelper.AddValue("Controller", ve);
-                Controller = ve;
+                ConfigHelper.AddValue("Controller", tag);
+                Controller = tag;
             }
-            else if (ve == "Controller")
+            else if (tag == "Controller")
             {
-                ConfigHelper.AddValue("Controller", ve);
-                Controller = ve;
+                ConfigHelper.AddValue("Controller", tag);
+                Controller = tag;
             }
-            else if (ve == "Controller1")
+            else if (tag == "Controller1")
             {
-                ConfigHelper.AddValue("Controller", ve);
-                Controller = ve;
+                ConfigHelper.AddValue("Controller", tag);
+                Controller = tag;
             }
-            else if (ve == "Controller2")
+            else if (tag == "Controller2")
             {
-                ConfigHelper.AddValue("Controller", ve);
-                Controller = ve;
+                ConfigHelper.AddValue("Controller", tag);
+                Controller = tag;
             }
-            else if (ve == "Controller3")
+            else if (tag == "Controller3")
             {
-                ConfigHelper.AddValue("Controller", ve);
-                Controller = ve;
+                ConfigHelper.AddValue("Controller", tag);
+                Controller = tag;
             }
-            else if (ve == "Controller4")
+            else if (tag == "Controller4")
             {
-                ConfigHelper.AddValue("Controller", ve);
-                Controller = ve;
+                ConfigHelper.AddValue("Controller", tag);
+                Controller = tag;
             }
             this.DialogResult = true;
         }
@@ -126,7 +126,7 @@ namespace XPromterLite.Views
             // RemoveAll changes the shared list itself, so the entry stays gone on later openings
             // too.
             LanguageHelper.LstLanguageName.RemoveAll(it => it == "中文");
-            string v = ConfigHelper.GetValue("Language");
+            string language = ConfigHelper.GetValue("Language");
             foreach (string item in LanguageHelper.LstLanguageName)
             {
                 ComboBoxItem comboBoxItem  = new ComboBoxItem();
@@ -135,7 +135,7 @@ namespace XPromterLite.Views
                 // Selecting here raises comboLanguage_SelectionChanged, which reapplies the
                 // language and rewrites the config. If no name matches the saved one, nothing is
                 // selected.
-                if(item == v)
+                if(item == language)
                 {
                     comboLanguage.SelectedItem = comboBoxItem;
                 }

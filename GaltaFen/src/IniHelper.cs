@@ -189,9 +189,8 @@ namespace GaltaFen
         {
             //Note:必须得用Bytes来实现，StringBuilder只能取到第一个Section
             var Buffer = new byte[65535];
-            var bufLen = 0;
             // Null section and key list every section name.
-            bufLen = GetPrivateProfileString(null, null, null, Buffer, Buffer.GetUpperBound(0), FileName);
+            var bufLen = GetPrivateProfileString(null, null, null, Buffer, Buffer.GetUpperBound(0), FileName);
             GetStringsFromBuffer(Buffer, bufLen, SectionList);
         }
 

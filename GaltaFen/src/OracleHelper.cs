@@ -50,8 +50,7 @@ namespace GaltaFen
             cmd.Connection.Open();
             try
             {
-                int val = cmd.ExecuteNonQuery();
-                return val;
+                return cmd.ExecuteNonQuery();
             }
             finally
             {
@@ -73,8 +72,7 @@ namespace GaltaFen
             try
             {
                 cmd.Parameters.AddRange(values);
-                int val = cmd.ExecuteNonQuery();
-                return val;
+                return cmd.ExecuteNonQuery();
             }
             finally
             {
@@ -95,8 +93,7 @@ namespace GaltaFen
             try
             {
                 // Null when no row comes back; DBNull.Value when the first column is null.
-                var val = cmd.ExecuteScalar();
-                return val;
+                return cmd.ExecuteScalar();
             }
             finally
             {
@@ -119,8 +116,7 @@ namespace GaltaFen
             try
             {
                 cmd.Parameters.AddRange(values);
-                var val = cmd.ExecuteScalar();
-                return val;
+                return cmd.ExecuteScalar();
             }
             finally
             {
@@ -143,8 +139,7 @@ namespace GaltaFen
             try
             {
                 //传CloseConnection 关闭reader的时候连接会同时自动关闭
-                var ret = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-                return ret;
+                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch
             {
@@ -169,8 +164,7 @@ namespace GaltaFen
             try
             {
                 //传CloseConnection 关闭reader的时候连接会同时自动关闭
-                var ret = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-                return ret;
+                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch
             {

@@ -10,8 +10,7 @@ namespace GaltaFen
         /// </summary>
         public static bool Check(string str, string reg)
         {
-            var match = Regex.Match(str, reg);
-            return match.Success;
+            return Regex.Match(str, reg).Success;
         }
     }
 }

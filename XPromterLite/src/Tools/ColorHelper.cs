@@ -9,8 +9,7 @@ namespace XPromterLite.Tools
         /// </summary>
         public static string ColorToHex(Color valColor)
         {
-            string tmpColor = $"#{valColor.A:X2}{valColor.R:X2}{valColor.G:X2}{valColor.B:X2}";
-            return tmpColor;
+            return $"#{valColor.A:X2}{valColor.R:X2}{valColor.G:X2}{valColor.B:X2}";
         }
 
         /// <summary>
@@ -18,8 +17,7 @@ namespace XPromterLite.Tools
         /// </summary>
         public static Color HexToColor(string valHex)
         {
-            Color tmpColor = (Color)ColorConverter.ConvertFromString(valHex);
-            return tmpColor;
+            return (Color)ColorConverter.ConvertFromString(valHex);
         }
     }
 }

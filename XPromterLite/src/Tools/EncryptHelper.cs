@@ -51,12 +51,10 @@ namespace XPromterLite.Tools
         /// <returns>已加密的Base64编码的字符串</returns>
         public static string EncryptDes(string source)
         {
-            string key = DesKey;
-            byte[] iv = DesIv;
             using (DESCryptoServiceProvider des = new DESCryptoServiceProvider())
             {
-                byte[] bKey = GetDesKey(key);
-                byte[] bIv = iv;
+                byte[] bKey = GetDesKey(DesKey);
+                byte[] bIv = DesIv;
                 byte[] bSourceText = Encoding.UTF8.GetBytes(source);
                 using (MemoryStream ms = new MemoryStream())
                 {
@@ -77,12 +75,10 @@ namespace XPromterLite.Tools
         /// <returns>解密出来的原始字符串</returns>
         public static string DecryptDes(string source)
         {
-            string key = DesKey;
-            byte[] iv = DesIv;
             using (DESCryptoServiceProvider des = new DESCryptoServiceProvider())
             {
-                byte[] bKey = GetDesKey(key);
-                byte[] bIv = iv;
+                byte[] bKey = GetDesKey(DesKey);
+                byte[] bIv = DesIv;
                 byte[] bSourceText = Convert.FromBase64String(source);
                 using (MemoryStream ms = new MemoryStream())
                 {

@@ -277,8 +277,7 @@ namespace XPromterLite.Tools
                 if (File.Exists(valFilePath))
                 {
                     Encoding type = GetType(valFilePath);
-                    string s = File.ReadAllText(valFilePath, type);
-                    return s;
+                    return File.ReadAllText(valFilePath, type);
                 }
                 MessageBox.Show("默认工程文件不存在");
                 return "";
@@ -305,8 +304,7 @@ namespace XPromterLite.Tools
                 }
                 if (File.Exists(valPath))
                 {
-                    string s = File.ReadAllText(valPath);
-                    return s;
+                    return File.ReadAllText(valPath);
                 }
                 MessageBox.Show("文件不存在");
                 return "";
@@ -362,7 +360,7 @@ namespace XPromterLite.Tools
                     FileStream fileByte = new FileStream(valFilePath, FileMode.Open, FileAccess.Read);
                     fileByte.Seek(valStartPos, SeekOrigin.Begin);
                     BinaryReader oBReader = new BinaryReader(fileByte);
-                    Byte[] array = oBReader.ReadBytes((int)valLen);
+                    Byte[] array = oBReader.ReadBytes(valLen);
                     oBReader.Close();
                     fileByte.Close();
                     return array;
@@ -420,9 +418,6 @@ namespace XPromterLite.Tools
         /// <returns></returns>
         public static Encoding GetType(FileStream fs)
         {
-            byte[] Unicode = new byte[] { 0xFF, 0xFE, 0x41 };
-            byte[] UnicodeBIG = new byte[] { 0xFE, 0xFF, 0x00 };
-            byte[] UTF8 = new byte[] { 0xEF, 0xBB, 0xBF }; //带BOM
             Encoding reVal = Encoding.Default;
 
             BinaryReader r = new BinaryReader(fs, System.Text.Encoding.Default);

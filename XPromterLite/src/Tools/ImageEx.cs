@@ -14,9 +14,7 @@ namespace XPromterLite.Tools
 
         protected override Size MeasureOverride(Size constraint)
         {
-            Size result = base.MeasureOverride(constraint);
-
-            return result;
+            return base.MeasureOverride(constraint);
         }
         protected override void OnRender(DrawingContext dc)
         {

@@ -39,7 +39,6 @@ namespace XPromterLite.Views
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             this.DialogResult = false;
-            return;
         }
 
         private void btnOK_Click(object sender, RoutedEventArgs e)

@@ -50,7 +50,7 @@ namespace XPromterLite.Views
             {
                 // This assigns the flag rather than OR-ing it, so setting an unchanged width
                 // clears a pending change.
-                bNeedRefresh = value != promterWidth ? true : false;
+                bNeedRefresh = value != promterWidth;
                 // Invoke is synchronous, so promterWidth is updated before a following height set
                 // reads PromterWidth. ColumnWidth makes the text wrap at this width.
                 rtbMain.Dispatcher.Invoke(new Action(() =>
@@ -70,7 +70,7 @@ namespace XPromterLite.Views
             {
                 if (!bNeedRefresh)
                 {
-                    bNeedRefresh = value != promterHeight ? true : false;
+                    bNeedRefresh = value != promterHeight;
                 }
                 if (!bNeedRefresh) { return; }
                 bNeedRefresh = false;
@@ -188,8 +188,8 @@ namespace XPromterLite.Views
                     // strides and rects left by the previous call.
                     if (!tmpValidPos)
                     {
-                        Array.Clear(imageData, 0, 1920 * 1080 * 4);
-                        Array.Clear(imagePrevData, 0, 1920 * 1080 * 4);
+                        Array.Clear(imageData, 0, imageData.Length);
+                        Array.Clear(imagePrevData, 0, imagePrevData.Length);
                         return;
                     }
                     // The layout is brought up to date so the capture reflects the new scroll
@@ -264,8 +264,7 @@ namespace XPromterLite.Views
 
         public bool GetMirror()
         {
-            int ret = XPromterLiteTool.GetMirror(handlePromter);
-            return ret == 1 ? true : false;
+            return XPromterLiteTool.GetMirror(handlePromter) == 1;
         }
 
         /// <summary>
@@ -306,7 +305,7 @@ namespace XPromterLite.Views
                             // The editor's Foreground must be a SolidColorBrush, or the remaining
                             // fields keep their defaults.
                             tmpForeground = (valContent.Foreground as SolidColorBrush).Color;
-                            tmpEmptyBlock = valContent.Document.Blocks.Count == 0 ? true : false;
+                            tmpEmptyBlock = valContent.Document.Blocks.Count == 0;
                         }
                         catch (Exception e)
                         {
@@ -445,7 +444,7 @@ namespace XPromterLite.Views
                 // Four bytes per pixel, matching the width × 4 stride passed to CopyPixels.
                 byte[] tmpBmpData = new byte[(int)((tmpBmp.Width * tmpBmp.Height) * 4)];
                 int stride = tmpBmp.Format.BitsPerPixel * ((int)tmpBmp.Width) / 8;
-                tmpBmp.CopyPixels(Int32Rect.Empty, tmpBmpData, (int)tmpBmp.Width * 4, 0);
+                tmpBmp.CopyPixels(Int32Rect.Empty, tmpBmpData, stride, 0);
 
                 XPromterLiteTool.UpdateImageTexture(handlePromter, tmpBmpData, 1, (int)tmpBmp.Width, (int)tmpBmp.Height);
             }));
